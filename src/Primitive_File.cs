@@ -12,9 +12,8 @@ namespace Primitive_File_Reader
 		{
 			System.Int32 xmlLength = (System.Int32)reader.BaseStream.Length;
 			System.Int32 headerEnd = (System.Int32)reader.BaseStream.Position + 4;
-			// The last 4 bytes of the file hold the table length; this seek reaches them only when
-			// the reader starts at offset 0.
-			reader.BaseStream.Position = reader.BaseStream.Position + xmlLength - 4;
+			// The last 4 bytes of the file hold the table length, wherever the reader starts.
+			reader.BaseStream.Position = xmlLength - 4;
 			System.Int32 headerLength = reader.ReadInt32();
 			if (headerLength < 0 || headerLength > xmlLength - 4)
 			{
@@ -32,7 +31,7 @@ namespace Primitive_File_Reader
 				System.Int32 stringLength = 0;
 				System.Int32 i;
 				// Zero bytes before each length are padding and are skipped.
-				for (i = 0; i < (xmlLength - reader.BaseStream.Position); i++)
+				for (i = 0; reader.BaseStream.Position < xmlLength; i++)
 				{
 					System.Byte nullByteTest = reader.ReadByte();
 					if (nullByteTest != 0x00)
@@ -43,7 +42,7 @@ namespace Primitive_File_Reader
 					}
 				}
 				System.Int32 i2;
-				for (i2 = 0; i2 < (xmlLength - reader.BaseStream.Position); i2++)
+				for (i2 = 0; reader.BaseStream.Position < xmlLength; i2++)
 				{
 					System.Byte nullByteTest = reader.ReadByte();
 					if (nullByteTest != 0x00)
@@ -71,7 +70,8 @@ namespace Primitive_File_Reader
 				prmPosition = prmPosition + (prmLength + 3 & ~3);
 				prmEntry.AppendChild(prmIDPos);
 				prmEntry.AppendChild(prmIDLength);
-				currentPosition = (System.Int32)reader.BaseStream.Position + stringLength;
+				// The next entry starts after the name's zero padding to a multiple of 4.
+				currentPosition = (System.Int32)reader.BaseStream.Position - stringLength + (stringLength + 3 & ~3);
 				element.AppendChild(prmEntry);
 			}
 		}
