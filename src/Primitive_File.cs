@@ -30,18 +30,19 @@ namespace Primitive_File_Reader
 				System.Int32 prmLength = 0;
 				System.Int32 stringLength = 0;
 				System.Int32 i;
-				// Zero bytes before each length are padding and are skipped.
+				// The data length is read from the entry's start, whatever zero bytes it holds.
 				for (i = 0; reader.BaseStream.Position < xmlLength; i++)
 				{
 					System.Byte nullByteTest = reader.ReadByte();
 					if (nullByteTest != 0x00)
 					{
-						reader.BaseStream.Position = reader.BaseStream.Position - 1;
+						reader.BaseStream.Position = reader.BaseStream.Position - 1 - i;
 						prmLength = reader.ReadInt32();
 						break;
 					}
 				}
 				System.Int32 i2;
+				// Zero bytes before each length are padding and are skipped.
 				for (i2 = 0; reader.BaseStream.Position < xmlLength; i2++)
 				{
 					System.Byte nullByteTest = reader.ReadByte();
@@ -72,6 +73,7 @@ namespace Primitive_File_Reader
 				prmEntry.AppendChild(prmIDLength);
 				// The next entry starts after the name's zero padding to a multiple of 4.
 				currentPosition = (System.Int32)reader.BaseStream.Position - stringLength + (stringLength + 3 & ~3);
+				reader.BaseStream.Position = currentPosition;
 				element.AppendChild(prmEntry);
 			}
 		}

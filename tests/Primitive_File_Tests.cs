@@ -51,6 +51,8 @@ namespace Primitive_File_Reader
 		public void Next_entry_starts_after_the_padded_name()
 		{
 			Xunit.Assert.Equal(Entry("Hull.vertices", 4, 6) + Entry("x", 12, 4), Read(Build(("Hull.vertices", 6), ("x", 4)), 0));
+			// Data lengths whose low byte is zero.
+			Xunit.Assert.Equal(Entry("x", 4, 256) + Entry("y", 260, 0), Read(Build(("x", 256), ("y", 0)), 0));
 		}
 
 		[Xunit.Fact]
