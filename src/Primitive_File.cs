@@ -10,28 +10,28 @@ namespace Primitive_File_Reader
 
 		public void ReadPrimitives(System.IO.BinaryReader reader, System.Xml.XmlNode element, System.Xml.XmlDocument xDoc)
 		{
-			System.Int32 xmlLength = (System.Int32)reader.BaseStream.Length;
+			System.Int32 fileLength = (System.Int32)reader.BaseStream.Length;
 			System.Int32 headerEnd = (System.Int32)reader.BaseStream.Position + 4;
 			// The last 4 bytes of the file hold the table length, wherever the reader starts.
-			reader.BaseStream.Position = xmlLength - 4;
+			reader.BaseStream.Position = fileLength - 4;
 			System.Int32 headerLength = reader.ReadInt32();
-			if (headerLength < 0 || headerLength > xmlLength - 4)
+			if (headerLength < 0 || headerLength > fileLength - 4)
 			{
 				throw new System.IO.InvalidDataException("Header length is outside the file.");
 			}
 			// The table sits just before that trailing length; a 1000-byte file with length 96 has
 			// its table at offset 900.
-			System.Int32 currentPosition = xmlLength - (headerLength + 4);
+			System.Int32 currentPosition = fileLength - (headerLength + 4);
 			reader.BaseStream.Position = currentPosition;
 			// Section data starts after the 4-byte value at the start of the file.
 			System.Int64 prmPosition = 4;
-			while (currentPosition < xmlLength - 4)
+			while (currentPosition < fileLength - 4)
 			{
 				System.Int32 prmLength = 0;
 				System.Int32 stringLength = 0;
 				System.Int32 i;
 				// The data length is read from the entry's start, whatever zero bytes it holds.
-				for (i = 0; reader.BaseStream.Position < xmlLength; i++)
+				for (i = 0; reader.BaseStream.Position < fileLength; i++)
 				{
 					System.Byte nullByteTest = reader.ReadByte();
 					if (nullByteTest != 0x00)
@@ -43,7 +43,7 @@ namespace Primitive_File_Reader
 				}
 				System.Int32 i2;
 				// Zero bytes before each length are padding and are skipped.
-				for (i2 = 0; reader.BaseStream.Position < xmlLength; i2++)
+				for (i2 = 0; reader.BaseStream.Position < fileLength; i2++)
 				{
 					System.Byte nullByteTest = reader.ReadByte();
 					if (nullByteTest != 0x00)
@@ -53,7 +53,7 @@ namespace Primitive_File_Reader
 						break;
 					}
 				}
-				if (stringLength < 0 || stringLength > xmlLength - reader.BaseStream.Position)
+				if (stringLength < 0 || stringLength > fileLength - reader.BaseStream.Position)
 				{
 					throw new System.IO.InvalidDataException("Primitive name length is outside the file.");
 				}
